@@ -324,8 +324,8 @@ sealed class BitmapHelpers
             for (int x = 0; x < dstWidth; x++)
             {
                 double fx = x * scaleX;
-                double wy = Math.Ceiling(fy) - fy;
-                double wx = Math.Ceiling(fx) - fx;
+                double wy = 1d - (fy - Math.Floor(fy));
+                double wx = 1d - (fx - Math.Floor(fx));
                 int pixel = 0;
                 byte* result = (byte*)&pixel;
                 int srcX = columns[x];
@@ -546,8 +546,6 @@ sealed class BitmapHelpers
                 return;
             }
 
-            int* srcBase = (int*)src.Scan0.ToPointer();
-            int* dstBase = (int*)dst.Scan0.ToPointer();
             int width = dstRect.Width;
             int height = dstRect.Height;
             int[] columns = new int[width];
@@ -561,7 +559,7 @@ sealed class BitmapHelpers
                 int srcRow = (int)(y * scaleY) * srcStride;
                 for (int x = 0; x < width; x++)
                 {
-                    dstBase[dstRow + x] = srcBase[srcRow + columns[x]];
+                    dstPtr[dstRow + x] = srcPtr[srcRow + columns[x]];
                 }
             }
             return;
@@ -585,7 +583,7 @@ sealed class BitmapHelpers
                 for (int x = 0; x < width - 1; x++)
                 {
                     *d++ = *(int*)s;
-                    s += steps[x];
+                    s += steps[x + 1];
                 }
                 *d = *s + (s[1] << 8) + (s[2] << 16);
             }
