@@ -330,11 +330,11 @@ sealed class BitmapHelpers
                 byte* result = (byte*)&pixel;
                 int srcX = columns[x];
                 byte* p1 = (byte*)(srcPtr + srcRow + srcX);
-                byte* p2 = (byte*)(srcPtr + srcRow + srcX + 1);
+                byte* p2 = (byte*)(srcPtr + srcRow + Math.Min(srcX + 1, srcWidth - 1));
                 if (srcY < srcHeight - 1)
                 {
                     byte* p3 = (byte*)(srcPtr + srcRow + srcStride + srcX);
-                    byte* p4 = (byte*)(srcPtr + srcRow + srcStride + srcX + 1);
+                    byte* p4 = (byte*)(srcPtr + srcRow + srcStride + Math.Min(srcX + 1, srcWidth - 1));
                     for (int c = 0; c < 4; c++)
                     {
                         result[c] = (byte)((p1[c] * wx + p2[c] * (1d - wx)) * wy + (p3[c] * wx + p4[c] * (1d - wx)) * (1d - wy));
@@ -582,10 +582,10 @@ sealed class BitmapHelpers
                 byte* s = srcPtr + (int)(y * scaleY) * src.Stride;
                 for (int x = 0; x < width - 1; x++)
                 {
-                    *d++ = *(int*)s;
+                    *d++ = *s + (s[1] << 8) + (s[2] << 16) + (0xFF << 24);
                     s += steps[x + 1];
                 }
-                *d = *s + (s[1] << 8) + (s[2] << 16);
+                *d = *s + (s[1] << 8) + (s[2] << 16) + (0xFF << 24);
             }
         }
     }

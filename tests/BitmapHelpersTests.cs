@@ -124,14 +124,14 @@ public unsafe class BitmapHelpersTests
         }
         Assert.Equal(image, same);
 
-        // 2画素を4画素へ: 間は平均、最後の画素は右端の外(ここでは0)と混ぜる。
-        uint[] row = { 0x00000000, 0x80808080, 0 };
+        // 2画素を4画素へ: 間は平均、右端の外(ここでは0xFF)とは混ぜない。
+        uint[] row = { 0x00000000, 0x80808080, 0xFFFFFFFF };
         uint[] wide = new uint[4];
         fixed (uint* s = row, d = wide)
         {
             BitmapHelpers.ResampleBilinear(Raw(s, 2, 1), Raw(d, 4, 1));
         }
-        Assert.Equal(new uint[] { 0x00000000, 0x40404040, 0x80808080, 0x40404040 }, wide);
+        Assert.Equal(new uint[] { 0x00000000, 0x40404040, 0x80808080, 0x80808080 }, wide);
     }
 
     [Fact]
@@ -214,15 +214,15 @@ public unsafe class BitmapHelpersTests
             0, 0, 0, 0, 0, 0,
         }, scaled);
 
-        // 24bppRgbの2画素を32bppArgbの4画素へ。アルファのバイトは比べない。
-        byte[] rgb = { 0x11, 0x11, 0x11, 0x22, 0x22, 0x22, 0, 0 };
+        // 24bppRgbの2画素を32bppArgbの4画素へ。アルファは不透明になる。
+        byte[] rgb = { 0x11, 0x11, 0x11, 0x22, 0x22, 0x22, 0x33, 0 };
         uint[] argb = new uint[4];
         fixed (byte* s = rgb)
         fixed (uint* d = argb)
         {
             BitmapHelpers.ScaleRegion(new RawBitmap(2, 1, 8, PixelFormat.Format24bppRgb, (IntPtr)s), new Rectangle(0, 0, 2, 1), Raw(d, 4, 1), new Rectangle(0, 0, 4, 1));
         }
-        Assert.Equal(new uint[] { 0x111111, 0x111111, 0x222222, 0x222222 }, Array.ConvertAll(argb, p => p & 0xFFFFFF));
+        Assert.Equal(new uint[] { 0xFF111111, 0xFF111111, 0xFF222222, 0xFF222222 }, argb);
     }
 
     [Fact]
