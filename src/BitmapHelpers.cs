@@ -329,12 +329,13 @@ sealed class BitmapHelpers
                 int pixel = 0;
                 byte* result = (byte*)&pixel;
                 int srcX = columns[x];
+                int nextX = Math.Min(srcX + 1, srcWidth - 1);
                 byte* p1 = (byte*)(srcPtr + srcRow + srcX);
-                byte* p2 = (byte*)(srcPtr + srcRow + Math.Min(srcX + 1, srcWidth - 1));
+                byte* p2 = (byte*)(srcPtr + srcRow + nextX);
                 if (srcY < srcHeight - 1)
                 {
                     byte* p3 = (byte*)(srcPtr + srcRow + srcStride + srcX);
-                    byte* p4 = (byte*)(srcPtr + srcRow + srcStride + Math.Min(srcX + 1, srcWidth - 1));
+                    byte* p4 = (byte*)(srcPtr + srcRow + srcStride + nextX);
                     for (int c = 0; c < 4; c++)
                     {
                         result[c] = (byte)((p1[c] * wx + p2[c] * (1d - wx)) * wy + (p3[c] * wx + p4[c] * (1d - wx)) * (1d - wy));
