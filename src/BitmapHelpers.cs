@@ -6,12 +6,6 @@ using D3DView;
 
 sealed class BitmapHelpers
 {
-    public BitmapHelpers()
-    {
-
-    }
-
-
     /// <summary>
     /// 元画像の全体を転送先の矩形へコピーする。
     /// </summary>
@@ -40,7 +34,7 @@ sealed class BitmapHelpers
         }
         for (int y = 0; y < srcRect.Height; y++)
         {
-            D3DView.Common.MemCpy(dstPtr + y * dst.Stride, srcPtr + y * src.Stride, lineSize);
+            Common.MemCpy(dstPtr + y * dst.Stride, srcPtr + y * src.Stride, lineSize);
         }
         return dst;
     }
@@ -131,8 +125,8 @@ sealed class BitmapHelpers
             return size;
         }
         Size result = new Size(0, 0);
-        double ratio = (double)size.Width / (double)size.Height;
-        double aspectRatio = (double)aspect.Width / (double)aspect.Height;
+        double ratio = (double)size.Width / size.Height;
+        double aspectRatio = (double)aspect.Width / aspect.Height;
         if (ratio > aspectRatio)
         {
             result.Height = size.Height;
@@ -220,8 +214,8 @@ sealed class BitmapHelpers
 
         int Width = dst.Width;
         int Height = dst.Height;
-        int* srcPtr = (int*)(void*)srcd.Scan0;
-        int* dstPtr = (int*)(void*)dstd.Scan0;
+        int* srcPtr = (int*)srcd.Scan0;
+        int* dstPtr = (int*)dstd.Scan0;
         int srcStride = srcd.Stride / 4;
         int dstStride = dstd.Stride / 4;
         int h = Height * dstStride;
@@ -261,8 +255,8 @@ sealed class BitmapHelpers
     {
         int width = dst.Width;
         int height = dst.Height;
-        double scaleX = (double)src.Width / (double)width;
-        double scaleY = (double)src.Height / (double)height;
+        double scaleX = (double)src.Width / width;
+        double scaleY = (double)src.Height / height;
         int* srcPtr = (int*)src.Scan0.ToPointer();
         int* dstPtr = (int*)dst.Scan0.ToPointer();
         int[] columns = new int[width];
@@ -304,8 +298,8 @@ sealed class BitmapHelpers
         int dstHeight = dst.Height;
         int srcWidth = src.Width;
         int srcHeight = src.Height;
-        double scaleX = (double)srcWidth / (double)dstWidth;
-        double scaleY = (double)srcHeight / (double)dstHeight;
+        double scaleX = (double)srcWidth / dstWidth;
+        double scaleY = (double)srcHeight / dstHeight;
         int* srcPtr = (int*)src.Scan0.ToPointer();
         int* dstPtr = (int*)dst.Scan0.ToPointer();
         int[] columns = new int[dstWidth];
@@ -469,7 +463,7 @@ sealed class BitmapHelpers
         {
             byte* q1 = b1 + y + x;
             byte* q2 = b2 + y + x;
-            if (D3DView.Common.memcmp(q1, q2, w) != 0)
+            if (Common.memcmp(q1, q2, w) != 0)
             {
                 return true;
             }
@@ -525,8 +519,8 @@ sealed class BitmapHelpers
     /// </summary>
     public static unsafe void ScaleRegion(RawBitmap src, Rectangle srcRect, RawBitmap dst, Rectangle dstRect)
     {
-        double scaleX = (double)srcRect.Width / (double)dstRect.Width;
-        double scaleY = (double)srcRect.Height / (double)dstRect.Height;
+        double scaleX = (double)srcRect.Width / dstRect.Width;
+        double scaleY = (double)srcRect.Height / dstRect.Height;
         ClipToBitmap(src, ref srcRect);
         ClipToBitmap(dst, ref dstRect);
 
@@ -542,7 +536,7 @@ sealed class BitmapHelpers
                 int lineSize = srcRect.Width * 4;
                 for (int y = 0; y < srcRect.Height; y++)
                 {
-                    D3DView.Common.MemCpy(dstPtr + y * dstStride, srcPtr + y * srcStride, lineSize);
+                    Common.MemCpy(dstPtr + y * dstStride, srcPtr + y * srcStride, lineSize);
                 }
                 return;
             }
@@ -593,13 +587,13 @@ sealed class BitmapHelpers
 
     public static unsafe void CopyPixels(RawBitmap src, RawBitmap dst)
     {
-        D3DView.Common.MemCpy(dst.Scan0.ToPointer(), src.Scan0.ToPointer(), src.Stride * src.Height);
+        Common.MemCpy(dst.Scan0.ToPointer(), src.Scan0.ToPointer(), src.Stride * src.Height);
     }
 
     public static unsafe void CopyBitmapPixels(Bitmap src, RawBitmap dst)
     {
         var data = src.LockBits(new Rectangle(0, 0, src.Width, src.Height), ImageLockMode.ReadOnly, src.PixelFormat);
-        D3DView.Common.MemCpy(dst.Scan0.ToPointer(), data.Scan0.ToPointer(), data.Stride * data.Height);
+        Common.MemCpy(dst.Scan0.ToPointer(), data.Scan0.ToPointer(), data.Stride * data.Height);
         src.UnlockBits(data);
     }
 
