@@ -207,8 +207,6 @@ sealed class BitmapHelpers
     public static unsafe void ShrinkHalf(Bitmap src, Bitmap dst)
     {
 
-        int x, y;
-
         var srcd = src.LockBits(new Rectangle(0, 0, src.Width, src.Height), ImageLockMode.ReadOnly, src.PixelFormat);
         var dstd = dst.LockBits(new Rectangle(0, 0, dst.Width, dst.Height), ImageLockMode.WriteOnly, dst.PixelFormat);
 
@@ -220,8 +218,8 @@ sealed class BitmapHelpers
         int dstStride = dstd.Stride / 4;
         int h = Height * dstStride;
         int srcStride2 = srcStride * 2;
-        x = 0;
-        y = 0;
+        int x = 0;
+        int y = 0;
         while (x < h)
         {
             int w = 0;
@@ -423,7 +421,7 @@ sealed class BitmapHelpers
         byte* srcPtr = (byte*)srcPointer;
         byte* dstPtr = (byte*)dstPointer;
         int h = Height * dstStride;
-        int srcStride2 = srcStride * 4;
+        int srcStride4 = srcStride * 4;
         int x = 0;
         int y = 0;
         while (x < h)
@@ -437,11 +435,11 @@ sealed class BitmapHelpers
                 p1+=3;
             }
             x += dstStride;
-            y += srcStride2;
+            y += srcStride4;
         }
     }
 
-    public static unsafe bool BlocksDiffer(byte* b1, byte* b2, int dataSize, Size size, Rectangle target, int pixelSize)
+    public static unsafe bool BlocksDiffer(byte* b1, byte* b2, int stride, Size size, Rectangle target, int pixelSize)
     {
 
         if (target.Y + target.Height > size.Height)
@@ -453,17 +451,17 @@ sealed class BitmapHelpers
             target.Width = size.Width - target.X;
         }
 
-        int w = target.Width * pixelSize;
+        int lineSize = target.Width * pixelSize;
         int height = target.Height;
         int y;
-        int p = target.Y;
+        int top = target.Y;
         int x = target.X * pixelSize;
-        int l = dataSize * (p + height);
-        for (y = p *dataSize; y < l; y += dataSize)
+        int end = stride * (top + height);
+        for (y = top * stride; y < end; y += stride)
         {
             byte* q1 = b1 + y + x;
             byte* q2 = b2 + y + x;
-            if (Common.memcmp(q1, q2, w) != 0)
+            if (Common.memcmp(q1, q2, lineSize) != 0)
             {
                 return true;
             }
@@ -474,7 +472,7 @@ sealed class BitmapHelpers
     }
 
 
-    public static unsafe bool RowsDiffer(byte* b1, byte* b2, int dataSize, Size size, Rectangle target, int pixelSize)
+    public static unsafe bool RowsDiffer(byte* b1, byte* b2, int stride, Size size, Rectangle target, int pixelSize)
     {
 
         if (target.Y + target.Height > size.Height)
@@ -489,13 +487,13 @@ sealed class BitmapHelpers
         int w = target.Width;
         int height = target.Height;
         int y, x;
-        int p = target.Y;
+        int top = target.Y;
         x = target.X;
-        int d2 = dataSize / 4;
-        int l = d2 * (p + height);
+        int intStride = stride / 4;
+        int end = intStride * (top + height);
         int* p1 = (int*)b1;
         int* p2 = (int*)b2;
-        for (y = p * d2; y < l; y += d2)
+        for (y = top * intStride; y < end; y += intStride)
         {
             int* q1 = p1 + y + x;
             int* q2 = p2 + y + x;
